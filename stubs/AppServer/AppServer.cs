@@ -47,7 +47,7 @@ namespace AppServer
             Thread.Sleep(Timeout.Infinite);
         }
 
-        public static string Texto(object valor)
+        static string Texto(object valor)
         {
             if (valor == null) return "null";
             if (valor is string) return "\"" + valor + "\"";
