@@ -91,7 +91,10 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
             g_valueA = valueA;
             g_valueB = valueB;
 
+            var anterior = _KNmIsapc as ICommunicationObject;
             _KNmIsapc = new ServiceWrapper<IKNmIsapcWCF>(valueA, valueB).Channel;
+            // The replaced channel, often a lost one, is aborted so its session is released.
+            if (anterior != null) anterior.Abort();
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -57,6 +59,12 @@ public class KNmIsapcTests : IClassFixture<Servidor>, IDisposable
         Assert.Equal(1, cliente.ProgramLogin(new object[] { "" }, out datos, out error));
         Assert.Contains("rechazado", error);
         Assert.Throws<COMException>(() => cliente.ProgramLogin("admin", out datos, out error));
+
+        // Al asignar otra vez el servidor, la conexión anterior se libera.
+        cliente.Set_Appserver("localhost", servidor.Puerto);
+        Login();
+        Assert.Equal(1, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+            .Count(c => c.RemoteEndPoint.Port.ToString() == servidor.Puerto && c.State == TcpState.Established));
     }
 
     [Fact]
