@@ -1,11 +1,6 @@
 using System;
-using System.ComponentModel.Design;
 using System.Runtime.InteropServices;
-using System.Security.Cryptography;
 using System.ServiceModel;
-using System.Diagnostics.Tracing;
-using System.Net.NetworkInformation;
-using System.ServiceModel.Channels;
 using Midas;
 using KactusDiscovery;
 using KNmIsapcBD.ServiceReference;
