@@ -16,7 +16,7 @@ namespace KNmIsapcBD
  Guid("30A44208-27E4-4A7F-8C24-FBFFD27EA3E0")]
     public interface IKNmIsapc
     {
-        void Set_Appserver(string valueA,string valueB);
+        void Set_Appserver(string pStServidor,string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -53,8 +53,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         public KNmIsapc()
         {
@@ -70,7 +70,7 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA,g_valueB);
+            Set_Appserver(g_servidor,g_puerto);
             // A result of 1 from the login is the only case treated as failure. A 0 result, which
             // ProgramLogin also returns on connection errors, lets the retry go ahead.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -80,14 +80,14 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         }
 
         /*Asigna el servidor de aplicaciones*/
-        public void Set_Appserver(string valueA,string valueB)
+        public void Set_Appserver(string pStServidor,string pStPuerto)
         {
             // Kept so InicializaServer can rebuild the channel to the same server.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
             var anterior = _KNmIsapc as ICommunicationObject;
-            _KNmIsapc = new ServiceWrapper<IKNmIsapcWCF>(valueA, valueB).Channel;
+            _KNmIsapc = new ServiceWrapper<IKNmIsapcWCF>(pStServidor, pStPuerto).Channel;
             // The replaced channel, often a lost one, is aborted so its session is released.
             if (anterior != null) anterior.Abort();
         }
