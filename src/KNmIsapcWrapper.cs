@@ -319,9 +319,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
                 g_data_in = p_data_in;
                 // The cast is inside the try, so input that is not an object array ends up as a
                 // COMException from the last clause.
-                object[] _p_data_in = (object[])p_data_in;
                 object[] _p_data_out;
-                int a= _KNmIsapc.ProgramLogin(_p_data_in, out _p_data_out, out p_txtError);
+                int a= _KNmIsapc.ProgramLogin((object[])p_data_in, out _p_data_out, out p_txtError);
                 p_data_out = _p_data_out;
                 return a;
             }
@@ -435,8 +434,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         {
             try
             {
-                object[] _data = (object[])pArrPrograma; object[]   _pDataOUT;
-                _KNmIsapc.BuscarPathProgramaArreglo(_data,pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
+                object[] _pDataOUT;
+                _KNmIsapc.BuscarPathProgramaArreglo((object[])pArrPrograma,pStParams, pStTipUsua, pStCodUsua, out _pDataOUT);
                 pDataOUT = _pDataOUT;
             }
             catch (FaultException fault)
@@ -461,9 +460,7 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         {
             try
             {
-                object[] _data = (object[])pDataIN;
-                int a= _KNmIsapc.GenerarRMT(_data);
-                return a;
+                return _KNmIsapc.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -487,8 +484,7 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         {
             try
             {
-                object[] _data = (object[])pDataIN;
-                _KNmIsapc.AsignaEmpresa( _data);
+                _KNmIsapc.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -515,8 +511,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try { 
-                object[] _data = (object[])pDataIN; object[] _pDataOUT;
-                int a= _KNmIsapc.EjecutarSQL(_data, out _pDataOUT, out pStError);
+                object[] _pDataOUT;
+                int a= _KNmIsapc.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return a;
             }
@@ -527,18 +523,16 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
             catch (CommunicationException)
             {
                     InicializaServer();
-                    // The input is cast again because the variables declared in the try block are
-                    // out of scope here.
-                    object[] _data = (object[])pDataIN; object[] _pDataOUT;
-                    int a = _KNmIsapc.EjecutarSQL(_data, out _pDataOUT, out pStError);
+                    object[] _pDataOUT;
+                    int a = _KNmIsapc.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                     pDataOUT = _pDataOUT;
                     return a;
             }
             catch (TimeoutException)
             {
                     InicializaServer();
-                    object[] _data = (object[])pDataIN; object[] _pDataOUT;
-                    int a = _KNmIsapc.EjecutarSQL(_data, out _pDataOUT, out pStError);
+                    object[] _pDataOUT;
+                    int a = _KNmIsapc.EjecutarSQL((object[])pDataIN, out _pDataOUT, out pStError);
                     pDataOUT = _pDataOUT;
                     return a;
             }
@@ -553,8 +547,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         {
             try
             {
-                object[] _data = (object[])pDataIn; object[] _pDataOUT;
-                int a = _KNmIsapc.procesar(_data, out _pDataOUT, out pStError);
+                object[] _pDataOUT;
+                int a = _KNmIsapc.procesar((object[])pDataIn, out _pDataOUT, out pStError);
                 pDataOut = _pDataOUT;
                 return a;
             }
@@ -580,8 +574,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
         {
             try
             {
-                object[] _data = (object[])pDataIn; object[] _pDataOUT;
-                int a = _KNmIsapc.progreso(_data, out _pDataOUT, out pStError);
+                object[] _pDataOUT;
+                int a = _KNmIsapc.progreso((object[])pDataIn, out _pDataOUT, out pStError);
                 pDataOut = _pDataOUT;
                 return a;
             }
