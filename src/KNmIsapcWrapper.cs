@@ -135,8 +135,8 @@ Guid("B7A5AF1F-002A-4AB1-B5AE-AD9E049AEECD")]
             if (CommandText == null) { CommandText = ""; }
             // The contract wants an array. A scalar is wrapped in one element: 5 becomes {5}, and
             // DBNull becomes {""}.
-            if ((Params is DBNull)) { Params = ""; }
-            object[] _params;      if ((Params is object[]  &&  !(Params is DBNull))) { _params = (object[])Params; } else
+            if (Params is DBNull) { Params = ""; }
+            object[] _params;      if (Params is object[]) { _params = (object[])Params; } else
                                    { _params = new object[1]; _params[0] = Params; }            
             try
             {
